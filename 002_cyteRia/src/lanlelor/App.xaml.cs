@@ -1,0 +1,9 @@
+namespace lanlelor
+{
+    using System.Windows;
+
+    public partial class App : Application
+    {
+
+    }
+}
