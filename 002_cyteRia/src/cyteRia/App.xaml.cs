@@ -1,4 +1,4 @@
-namespace lanlelor
+namespace cyteRia
 {
     using System.Windows;
 
