@@ -42,6 +42,7 @@ namespace ConsoleApplication4
 
         private static string customSensorSelector = CustomSensor.GetDeviceSelector(Program.GUIDCustomSensorDeviceVendorDefinedTypeID);
         private static DeviceWatcher watcher = DeviceInformation.CreateWatcher(customSensorSelector);
+        private static DeviceAccessInformation deviceAccessInformation;
 
 
 
@@ -272,8 +273,7 @@ namespace ConsoleApplication4
 
         }
         /// <summary>
-        /// Handler for a change in device access. The subscription to this handler is not set up in
-        /// the code shown.
+        /// Handler for a change in device access to the secondary accelerometer.
         /// </summary>
         private static async void OnAccessChanged(DeviceAccessInformation sender, DeviceAccessChangedEventArgs e)
         {
@@ -288,13 +288,11 @@ namespace ConsoleApplication4
             if (_secondaryaccelerometer != null)
             {
                 CustomSensorReading reading = _secondaryaccelerometer.GetCurrentReading();
-                // The text "{0,5:0.00}" is concatenated with the property value, not used as a
-                // format string, so it prints literally.
-                Console.WriteLine("{0,5:0.00}" + reading.Properties[CustomField1]);
-                Console.WriteLine("{0,5:0.00}" + reading.Properties[CustomField2]);
-                Console.WriteLine("{0,5:0.00}" + reading.Properties[CustomField3]);
-                Console.WriteLine("{0,5:0.00}" + reading.Properties[CustomField4]);
-                Console.WriteLine("{0,5:0.00}" + reading.Properties[CustomField5]);
+                Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField1]);
+                Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField2]);
+                Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField3]);
+                Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField4]);
+                Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField5]);
             }
         }
 
@@ -398,10 +396,7 @@ namespace ConsoleApplication4
                         gyroY = Math.Round(Math.Abs(gyroData.Reading.AngularVelocityY), 3); // Capture Gyro 1st sample
                         gyroZ = Math.Round(Math.Abs(gyroData.Reading.AngularVelocityZ), 3); // Capture Gyro 1st sample
                         gyroFirst = 0;
-                        // x1 to x3 are still 0 at this point, so gyroPass is not set on the
-                        // reference sample. It first becomes true through the recovery rule or the
-                        // -s branch.
-                        if ((x1 != 0) || (x2 != 0) || (x3 != 0))
+                        if ((gyroX != 0) || (gyroY != 0) || (gyroZ != 0))
                             gyroPass = true;
                         if (verboseOut == 1) Console.WriteLine("First Sample gyro X:" + gyroX + ", gyro Y:" + gyroY + ", gyro Z:" + gyroZ);
                         if (Fileflag == 1)
@@ -525,7 +520,7 @@ namespace ConsoleApplication4
             alsDataCount++;
 
             {
-                if (enableALSFactory == 1)
+                if ((factoryTest == 1) || (enableALSFactory == 1))
                 {
                     alsLevel = Math.Round((double)Math.Abs(alsData.Reading.IlluminanceInLux), 3);
                     if (alsLevel >= LuxLevel)
@@ -992,6 +987,8 @@ namespace ConsoleApplication4
                 watcher.Start();
                 // delay to get the sensor callback
                 Thread.Sleep(500);
+                deviceAccessInformation = DeviceAccessInformation.CreateFromDeviceClassId(GUIDCustomSensorDeviceVendorDefinedTypeID);
+                deviceAccessInformation.AccessChanged += OnAccessChanged;
                 if (_secondaryaccelerometer == null)
                 {
                     Console.WriteLine("Second Accelerometer is unavailable.");
