@@ -147,6 +147,7 @@ namespace jalrinor.Tests
 
         [Theory]
         [InlineData("Compass 132.4 135.1 High\n", "Pass")]
+        [InlineData("Compass 359 1 High\nCompass 1 3 High\n", "Pass")]
         [InlineData("Compass 100 102 High\nCompass 110 112 High\n", "Fail")]
         [InlineData("Compass 0 0 Unknown\n", "Fail")]
         public void CompassFailsWhenTheHeadingMovesOrIsZero(string trace, string status)

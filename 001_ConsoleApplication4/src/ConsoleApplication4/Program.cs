@@ -285,9 +285,9 @@ namespace ConsoleApplication4
                 return;
             }
 
-            if (_secondaryaccelerometer != null)
+            CustomSensorReading reading = _secondaryaccelerometer?.GetCurrentReading();
+            if (reading != null)
             {
-                CustomSensorReading reading = _secondaryaccelerometer.GetCurrentReading();
                 Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField1]);
                 Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField2]);
                 Console.WriteLine("{0,5:0.00}", reading.Properties[CustomField3]);
@@ -730,9 +730,9 @@ namespace ConsoleApplication4
                                 CompassNonZeroFound = true;
                         }
 
-                        // There is no wraparound: headings of 359 and 1 give a delta of 358, not
-                        // 2, and fail.
+                        // Headings wrap around at 360: headings of 359 and 1 give a delta of 2.
                         data2 = Math.Abs(data1 - compassNorth);
+                        if (data2 > 180) data2 = 360 - data2;
 
                         if ((Fileflag == 1) && (verboseOutAllData == 1))
                         {
@@ -862,7 +862,8 @@ namespace ConsoleApplication4
                                 calibration = 1;
                                 // Calibration sets a very large budget. Unless -n comes after it,
                                 // the run effectively streams until it is stopped. A -n placed
-                                // before -c is overridden.
+                                // before -c is overridden. Like -n, the budget is not scaled per sensor.
+                                dynamicSampleCount = 0;
                                 noofsample = 100000; // converted no of sample to high value
                                 break;
                             case 'a':
@@ -962,7 +963,7 @@ namespace ConsoleApplication4
                 printhelp();
                 return;
             }
-            // Without -n, the budget starts at 200, and each sensor found later adds another 200.
+            // Without -n or -c, the budget starts at 200, and each sensor found later adds another 200.
             // For example, with accel, gyro and mag found, both counters end at 200 + 3*200 = 800.
             // With -n N, the budget is N for all sensors together and is not scaled per sensor.
             if (dynamicSampleCount == 1)
@@ -1259,12 +1260,20 @@ namespace ConsoleApplication4
             while (noofsensorfound > 0)
             {
                 // noofsample is read here without syncLockCnt while handlers decrement it under
-                // the lock. Sensors keep firing after this point, so noofsample can go negative
-                // before the result line prints.
-                if ((sampleloop == 1) && (noofsample < 1))
+                // the lock, so the read is volatile: a plain read could be hoisted out of the loop.
+                if ((sampleloop == 1) && (Volatile.Read(ref noofsample) < 1))
                     break;
 
             };
+            // The handlers are detached, so no reading arrives after this point or writes to the
+            // file once it is closed.
+            if (srafound && (_secondaryaccelerometer != null)) _secondaryaccelerometer.ReadingChanged -= CustomSensorReadingChanged;
+            if (accfound) _accelerometer.ReadingChanged -= AccelerometerOnReadingChanged;
+            if (gyrfound) _gyrometer.ReadingChanged -= GyrometerOnReadingChanged;
+            if (magfound) _magnetometer.ReadingChanged -= MagnetometerOnReadingChanged;
+            if (alsfound) _lightsensor.ReadingChanged -= LightSensorOnReadingChanged;
+            if (compassfound) _compass.ReadingChanged -= CompassOnReadingChanged;
+            if (orifound) _orientation.ReadingChanged -= OrientationOnReadingChanged;
             Console.WriteLine("Test Results(no sample left) : " + noofsample);
 
             if (srafound)
@@ -1353,8 +1362,6 @@ namespace ConsoleApplication4
                     }
                 }
             }
-            // The file is closed while sensor callbacks may still be running. A write after this
-            // throws on a sensor thread.
             if (Fileflag == 1)
                 s2.Close();
             Console.WriteLine("End Time  : " + (DateTime.Now));
