@@ -55,7 +55,8 @@ namespace cyteRia
             watcher.Start();
             // The check below reads _secondaryaccelerometer, which only OnCustomSensorAdded sets,
             // after an await. If that has not finished within this pause, the secondary sensor
-            // counts as absent for the rest of the constructor.
+            // counts as absent for the rest of the constructor, and OnCustomSensorAdded starts the
+            // sampling itself when no other sensor has.
             Thread.Sleep(100);
             deviceAccessInformation = DeviceAccessInformation.CreateFromDeviceClassId(GUIDCustomSensorDeviceVendorDefinedTypeID);
             deviceAccessInformation.AccessChanged += OnAccessChanged;
@@ -107,16 +108,30 @@ namespace cyteRia
         {
             try
             {
-                // FromIdAsync can yield null, and that case is reported to the user. Exceptions
-                // are swallowed, which leaves the previous value in place.
+                // FromIdAsync can yield null or throw, and both cases are reported to the user. An
+                // exception leaves the previous value in place.
                 _secondaryaccelerometer = await CustomSensor.FromIdAsync(customSensorDevice.Id);
                 if (_secondaryaccelerometer == null)
                 {
                     MessageBox.Show("SRA Not detected.");
                 }
+                else
+                {
+                    // On the window's thread, after the constructor: start the sampling if no
+                    // sensor started it there.
+                    Dispatcher.Invoke(() =>
+                    {
+                        if (!anySensorFound)
+                        {
+                            anySensorFound = true;
+                            start_samples();
+                        }
+                    });
+                }
             }
             catch (Exception e)
             {
+                MessageBox.Show("SRA Not detected: " + e.Message);
             }
         }
 
@@ -177,14 +192,17 @@ namespace cyteRia
                 if (_Accelerometer != null)
                 {
                     AccelerometerReading reading = _Accelerometer.GetCurrentReading();
-                    // Rounded to 3 decimals, e.g. 0.98765 becomes 0.988.
-                    curaccelX = Math.Round(reading.AccelerationX, 3);    // Acceleration along X, Y, Z in g's
-                    curaccelY = Math.Round(reading.AccelerationY, 3);    // Acceleration along X, Y, Z in g's
-                    curaccelZ = Math.Round(reading.AccelerationZ, 3);    // Acceleration along X, Y, Z in g's
+                    if (reading != null)
+                    {
+                        // Rounded to 3 decimals, e.g. 0.98765 becomes 0.988.
+                        curaccelX = Math.Round(reading.AccelerationX, 3);    // Acceleration along X, Y, Z in g's
+                        curaccelY = Math.Round(reading.AccelerationY, 3);    // Acceleration along X, Y, Z in g's
+                        curaccelZ = Math.Round(reading.AccelerationZ, 3);    // Acceleration along X, Y, Z in g's
 
-                    this.accelXValue.Text = curaccelX.ToString();
-                    this.accelYValue.Text = curaccelY.ToString();
-                    this.accelZValue.Text = curaccelZ.ToString();
+                        this.accelXValue.Text = curaccelX.ToString();
+                        this.accelYValue.Text = curaccelY.ToString();
+                        this.accelZValue.Text = curaccelZ.ToString();
+                    }
 
                 }
 
@@ -192,16 +210,19 @@ namespace cyteRia
                 {
                     GyrometerReading reading = _gyrometer.GetCurrentReading();
 
-                    // The accelerometer variables are reused here. Each sensor block assigns all
-                    // three before reading them, so no value carries over. Two decimals, e.g.
-                    // 1.23456 becomes 1.23.
-                    curaccelX = Math.Round(reading.AngularVelocityX, 2);
-                    curaccelY = Math.Round(reading.AngularVelocityY, 2);
-                    curaccelZ = Math.Round(reading.AngularVelocityZ, 2);
+                    if (reading != null)
+                    {
+                        // The accelerometer variables are reused here. Each sensor block assigns all
+                        // three before reading them, so no value carries over. Two decimals, e.g.
+                        // 1.23456 becomes 1.23.
+                        curaccelX = Math.Round(reading.AngularVelocityX, 2);
+                        curaccelY = Math.Round(reading.AngularVelocityY, 2);
+                        curaccelZ = Math.Round(reading.AngularVelocityZ, 2);
 
-                    this.gyroXValue.Text = curaccelX.ToString();
-                    this.gyroYValue.Text = curaccelY.ToString();
-                    this.gyroZValue.Text = curaccelZ.ToString();
+                        this.gyroXValue.Text = curaccelX.ToString();
+                        this.gyroYValue.Text = curaccelY.ToString();
+                        this.gyroZValue.Text = curaccelZ.ToString();
+                    }
 
                 }
 
@@ -209,36 +230,43 @@ namespace cyteRia
                 {
                     MagnetometerReading reading = _magnetometer.GetCurrentReading();
 
-                    curaccelX = Math.Round(reading.MagneticFieldX, 3);
-                    curaccelY = Math.Round(reading.MagneticFieldY, 3);
-                    curaccelZ = Math.Round(reading.MagneticFieldZ, 3);
-                    this.magXValue.Text = curaccelX.ToString();
-                    this.magYValue.Text = curaccelY.ToString();
-                    this.magZValue.Text = curaccelZ.ToString();
+                    if (reading != null)
+                    {
+                        curaccelX = Math.Round(reading.MagneticFieldX, 3);
+                        curaccelY = Math.Round(reading.MagneticFieldY, 3);
+                        curaccelZ = Math.Round(reading.MagneticFieldZ, 3);
+                        this.magXValue.Text = curaccelX.ToString();
+                        this.magYValue.Text = curaccelY.ToString();
+                        this.magZValue.Text = curaccelZ.ToString();
+                    }
 
                 }
 
                 if (_secondaryaccelerometer != null)
                 {
                     // Property keys are the shared format GUID plus an index. 1 is shown as the
-                    // angle, 2 as the mode, and 3 to 5 as X, Y and Z.
-                    var reading = _secondaryaccelerometer.GetCurrentReading();
+                    // angle, 2 as the mode, and 3 to 5 as X, Y and Z. The access handler can clear
+                    // the field on another thread since the check above.
+                    var reading = _secondaryaccelerometer?.GetCurrentReading();
 
-                    this.sraAngle.Text = reading.Properties[CustomField1].ToString();
-                    this.sraMode.Text = reading.Properties[CustomField2].ToString();
+                    if (reading != null)
+                    {
+                        this.sraAngle.Text = reading.Properties[CustomField1].ToString();
+                        this.sraMode.Text = reading.Properties[CustomField2].ToString();
 
-                    // ToString and float.Parse both use the current culture, so the decimal
-                    // separator round-trips.
-                    float sraX = float.Parse(reading.Properties[CustomField3].ToString());
-                    float sraY = float.Parse(reading.Properties[CustomField4].ToString());
-                    float sraZ = float.Parse(reading.Properties[CustomField5].ToString());
+                        // ToString and float.Parse both use the current culture, so the decimal
+                        // separator round-trips.
+                        float sraX = float.Parse(reading.Properties[CustomField3].ToString());
+                        float sraY = float.Parse(reading.Properties[CustomField4].ToString());
+                        float sraZ = float.Parse(reading.Properties[CustomField5].ToString());
 
-                    curaccelX = Math.Round(sraX, 3);
-                    curaccelY = Math.Round(sraY, 3);
-                    curaccelZ = Math.Round(sraZ, 3);
-                    this.sraXValue.Text = curaccelX.ToString();
-                    this.sraYValue.Text = curaccelY.ToString();
-                    this.sraZValue.Text = curaccelZ.ToString();
+                        curaccelX = Math.Round(sraX, 3);
+                        curaccelY = Math.Round(sraY, 3);
+                        curaccelZ = Math.Round(sraZ, 3);
+                        this.sraXValue.Text = curaccelX.ToString();
+                        this.sraYValue.Text = curaccelY.ToString();
+                        this.sraZValue.Text = curaccelZ.ToString();
+                    }
                 }
 
                 await Task.Delay(50);
