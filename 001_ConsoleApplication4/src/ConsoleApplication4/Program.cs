@@ -261,12 +261,12 @@ namespace ConsoleApplication4
             {
                 if (Fileflag == 0)
                 {
-                    Console.WriteLine("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round((double)accelData.Reading.AccelerationX, 4) + ", " + Math.Round((double)accelData.Reading.AccelerationY, 4) + ", " + Math.Round((double)accelData.Reading.AccelerationZ, 4));
+                    Console.WriteLine("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4));
                     return;
                 }
                 else
                 {
-                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round((double)accelData.Reading.AccelerationX, 4) + ", " + Math.Round((double)accelData.Reading.AccelerationY, 4) + ", " + Math.Round((double)accelData.Reading.AccelerationZ, 4) + "\n");
+                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4) + "\n");
                     lock (syncLock) { s2.Write(buf, 0, buf.Length); }
                 }
             }
@@ -522,7 +522,7 @@ namespace ConsoleApplication4
             {
                 if ((factoryTest == 1) || (enableALSFactory == 1))
                 {
-                    alsLevel = Math.Round((double)Math.Abs(alsData.Reading.IlluminanceInLux), 3);
+                    alsLevel = Math.Round(Math.Abs(alsData.Reading.IlluminanceInLux), 3);
                     if (alsLevel >= LuxLevel)
                         alsPassCount++;
 
@@ -565,9 +565,9 @@ namespace ConsoleApplication4
                 {
                     if (magFirst == 1)
                     {
-                        magX = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldX), 3); // Capture Mag 1st sample
-                        magY = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldY), 3); // Capture Mag 1st sample
-                        magZ = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldZ), 3); // Capture Mag 1st sample
+                        magX = Math.Round(Math.Abs(magData.Reading.MagneticFieldX), 3); // Capture Mag 1st sample
+                        magY = Math.Round(Math.Abs(magData.Reading.MagneticFieldY), 3); // Capture Mag 1st sample
+                        magZ = Math.Round(Math.Abs(magData.Reading.MagneticFieldZ), 3); // Capture Mag 1st sample
                         magFirst = 0;
                         magPass = true;
                         if (verboseOut == 1) Console.WriteLine("First Sample mag X:" + magX + ", mag Y:" + magY + ", mag Z:" + magZ);
@@ -579,9 +579,9 @@ namespace ConsoleApplication4
                     }
                     else
                     {
-                        x1 = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldX), 3);
-                        x2 = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldY), 3);
-                        x3 = Math.Round((double)Math.Abs(magData.Reading.MagneticFieldZ), 3);
+                        x1 = Math.Round(Math.Abs(magData.Reading.MagneticFieldX), 3);
+                        x2 = Math.Round(Math.Abs(magData.Reading.MagneticFieldY), 3);
+                        x3 = Math.Round(Math.Abs(magData.Reading.MagneticFieldZ), 3);
                         eMagAccuracy = magData.Reading.DirectionalAccuracy;
 
                         if (MagNonZeroFound == false)
