@@ -261,12 +261,12 @@ namespace ConsoleApplication4
             {
                 if (Fileflag == 0)
                 {
-                    Console.WriteLine("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4));
+                    Console.WriteLine("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ACCEL_IDX : mhSensorConsumerIndex_e.RAW_ACCEL_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4));
                     return;
                 }
                 else
                 {
-                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 0 : 10) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4) + "\n");
+                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ACCEL_IDX : mhSensorConsumerIndex_e.RAW_ACCEL_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4) + "\n");
                     lock (syncLock) { s2.Write(buf, 0, buf.Length); }
                 }
             }
@@ -491,12 +491,12 @@ namespace ConsoleApplication4
             {
                 if (Fileflag == 0)
                 {
-                    Console.WriteLine("." + (calibration == 0 ? 1 : 11) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + gyroData.Reading.AngularVelocityX + ", " + gyroData.Reading.AngularVelocityY + ", " + gyroData.Reading.AngularVelocityZ);
+                    Console.WriteLine("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.GYRO_IDX : mhSensorConsumerIndex_e.RAW_GYRO_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + gyroData.Reading.AngularVelocityX + ", " + gyroData.Reading.AngularVelocityY + ", " + gyroData.Reading.AngularVelocityZ);
                     return;
                 }
                 else
                 {
-                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 1 : 11) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + gyroData.Reading.AngularVelocityX + ", " + gyroData.Reading.AngularVelocityY + ", " + gyroData.Reading.AngularVelocityZ + "\n");
+                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.GYRO_IDX : mhSensorConsumerIndex_e.RAW_GYRO_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + gyroData.Reading.AngularVelocityX + ", " + gyroData.Reading.AngularVelocityY + ", " + gyroData.Reading.AngularVelocityZ + "\n");
                     lock (syncLock) { s2.Write(buf, 0, buf.Length); }
                 }
             }
@@ -646,12 +646,12 @@ namespace ConsoleApplication4
             {
                 if (Fileflag == 0)
                 {
-                    Console.WriteLine("." + (calibration == 0 ? 2 : 12) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + magData.Reading.MagneticFieldX + ", " + magData.Reading.MagneticFieldY + ", " + magData.Reading.MagneticFieldZ + ", " + magData.Reading.DirectionalAccuracy);
+                    Console.WriteLine("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.MAG_IDX : mhSensorConsumerIndex_e.RAW_MAG_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + magData.Reading.MagneticFieldX + ", " + magData.Reading.MagneticFieldY + ", " + magData.Reading.MagneticFieldZ + ", " + magData.Reading.DirectionalAccuracy);
                     return;
                 }
                 else
                 {
-                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 2 : 12) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + magData.Reading.MagneticFieldX + ", " + magData.Reading.MagneticFieldY + ", " + magData.Reading.MagneticFieldZ + ", " + magData.Reading.DirectionalAccuracy + "\n");
+                    Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.MAG_IDX : mhSensorConsumerIndex_e.RAW_MAG_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + magData.Reading.MagneticFieldX + ", " + magData.Reading.MagneticFieldY + ", " + magData.Reading.MagneticFieldZ + ", " + magData.Reading.DirectionalAccuracy + "\n");
                     lock (syncLock) { s2.Write(buf, 0, buf.Length); }
                 }
             }
@@ -672,12 +672,12 @@ namespace ConsoleApplication4
             }
             if (Fileflag == 0)
             {
-                Console.WriteLine("." + (calibration == 0 ? 7 : 17) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + _ori.Reading.Quaternion.X + ", " + _ori.Reading.Quaternion.Y + ", " + _ori.Reading.Quaternion.Z + ((calibration == 0) ? ", " + _ori.Reading.Quaternion.W : ""));
+                Console.WriteLine("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ROT_VECTOR_IDX : mhSensorConsumerIndex_e.RAW_SRA_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + _ori.Reading.Quaternion.X + ", " + _ori.Reading.Quaternion.Y + ", " + _ori.Reading.Quaternion.Z + ((calibration == 0) ? ", " + _ori.Reading.Quaternion.W : ""));
                 return;
             }
             else
             {
-                Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (calibration == 0 ? 7 : 17) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + _ori.Reading.Quaternion.X + ", " + _ori.Reading.Quaternion.Y + ", " + _ori.Reading.Quaternion.Z + ((calibration == 0) ? ", " + _ori.Reading.Quaternion.W : "") + "\n");
+                Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ROT_VECTOR_IDX : mhSensorConsumerIndex_e.RAW_SRA_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + _ori.Reading.Quaternion.X + ", " + _ori.Reading.Quaternion.Y + ", " + _ori.Reading.Quaternion.Z + ((calibration == 0) ? ", " + _ori.Reading.Quaternion.W : "") + "\n");
                 lock (syncLock) { s2.Write(buf, 0, buf.Length); }
             }
 
