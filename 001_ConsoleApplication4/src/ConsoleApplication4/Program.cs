@@ -97,7 +97,7 @@ namespace ConsoleApplication4
         private static bool GyroNonZeroFound = false; // flag to find non zero sample
         private static bool MagNonZeroFound = false; // flag to find non zero sample
         private static bool CompassNonZeroFound = false; // flag to find non zero sample
-        private static int enableSencondaryAccelFactory = 0;
+        private static int enableSecondaryAccelFactory = 0;
         private static int dynamicSampleCount = 1;
         private static MagnetometerAccuracy eMagAccuracy = MagnetometerAccuracy.Unknown;
 
@@ -875,7 +875,7 @@ namespace ConsoleApplication4
                                 sampleloop = 1;
                                 break;
                             case 'r':
-                                enableSencondaryAccelFactory = 1;
+                                enableSecondaryAccelFactory = 1;
                                 sampleloop = 1;
                                 break;
                             case 'm':
@@ -978,7 +978,7 @@ namespace ConsoleApplication4
             }
 
             //Enable async method for sra for all test : factory test 
-            if ((factoryTest == 1) || (calibration == 1) || (enableSencondaryAccelFactory == 1))
+            if ((factoryTest == 1) || (calibration == 1) || (enableSecondaryAccelFactory == 1))
             {
                 // The selector and watcher are recreated here, replacing the ones built in the
                 // static initialisers. Only this watcher gets the Added handler.
@@ -1239,7 +1239,7 @@ namespace ConsoleApplication4
             // The time estimate assumes one reading per 20 ms per sensor, which matches the
             // ReportInterval set above. For example, 800 samples over 3 sensors gives 1 +
             // ((800/3)*20)/1000 = 1 + 5 = 6 seconds, using integer division throughout.
-            if ((factoryTest == 1) || (enableCompassFactory == 1) || (enableAccelFactory == 1) || (enableGyroFactory == 1) || (enableMagFactory == 1) || (enableALSFactory == 1) || (enableSencondaryAccelFactory == 1))
+            if ((factoryTest == 1) || (enableCompassFactory == 1) || (enableAccelFactory == 1) || (enableGyroFactory == 1) || (enableMagFactory == 1) || (enableALSFactory == 1) || (enableSecondaryAccelFactory == 1))
             {
                 int timeEst = 1;
                 // Guards the division. With zero sensors the total is used as is, so there is no
@@ -1278,7 +1278,7 @@ namespace ConsoleApplication4
 
             if (srafound)
             {
-                if ((factoryTest == 1) || (enableSencondaryAccelFactory == 1))
+                if ((factoryTest == 1) || (enableSecondaryAccelFactory == 1))
                 {
 
                     Console.WriteLine("SRA Status     : " + ((sraPass == true) ? "Pass" : "Fail"));
