@@ -52,7 +52,7 @@ namespace ConsoleApplication4
         private static object syncLockCnt = new object();
 
         // File to store the details of sensors
-        private static FileStream s2;
+        private static FileStream dumpFile;
 
         // select sensor for factory testing
         private static bool accfound = false, gyrfound = false, magfound = false, orifound = false, srafound = false, alsfound = false;
@@ -104,12 +104,12 @@ namespace ConsoleApplication4
 
         /// <summary>
         /// FileMode.Create truncates an existing file. All writes go through syncLock, because
-        /// several sensor threads share s2.
+        /// several sensor threads share dumpFile.
         /// </summary>
         private static void initializeFile(string file)
         {
 
-            s2 = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Write);
+            dumpFile = new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.Write);
  
 
         }
@@ -156,7 +156,7 @@ namespace ConsoleApplication4
                         if (Fileflag == 1)
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("First Sample accel X:" + accelX.ToString() + ", accel Y:" + accelY.ToString() + ", accel Z:" + accelZ.ToString() + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
                     }
                     else
@@ -175,7 +175,7 @@ namespace ConsoleApplication4
                                 if (Fileflag == 1)
                                 {
                                     Byte[] buf = System.Text.Encoding.Default.GetBytes("aAcel Non Zero Found: " + accelDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                                 }
                             }
                         }
@@ -183,7 +183,7 @@ namespace ConsoleApplication4
                         if ((Fileflag == 1) && (verboseOutAllData == 1))
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("Accel Count: " + accelDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
 
                         // The deltas are rounded as well, so a delta of 0.0304 becomes 0.03, and
@@ -207,7 +207,7 @@ namespace ConsoleApplication4
                                 Byte[] buf = System.Text.Encoding.Default.GetBytes("Accel Failed Case: Prev Sample X:" + accelX.ToString() + ", Y:" + accelY.ToString() + ", Z:" + accelZ.ToString() + "\n");
                                 Byte[] buf1 = System.Text.Encoding.Default.GetBytes("             Curr Sample X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
                                 Byte[] buf2 = System.Text.Encoding.Default.GetBytes("             Delta X:" + x4 + " Y:" + x5 + " Z:" + x6 + "\n");
-                                lock (syncLock) { s2.Write(buf, 0, buf.Length); s2.Write(buf1, 0, buf1.Length); s2.Write(buf2, 0, buf2.Length); }
+                                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); dumpFile.Write(buf1, 0, buf1.Length); dumpFile.Write(buf2, 0, buf2.Length); }
                             }
                             // Moving the reference to the new reading means one spike fails one
                             // sample, not every sample after it.
@@ -267,7 +267,7 @@ namespace ConsoleApplication4
                 else
                 {
                     Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ACCEL_IDX : mhSensorConsumerIndex_e.RAW_ACCEL_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + Math.Round(accelData.Reading.AccelerationX, 4) + ", " + Math.Round(accelData.Reading.AccelerationY, 4) + ", " + Math.Round(accelData.Reading.AccelerationZ, 4) + "\n");
-                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                 }
             }
 
@@ -332,7 +332,7 @@ namespace ConsoleApplication4
             if ((Fileflag == 1) && (verboseOutAllData == 1))
             {
                 Byte[] buf = System.Text.Encoding.Default.GetBytes("SRA Count" + sraDataCount + " X:" + accel_data_x + ", Y:" + accel_data_y + ", Z:" + accel_data_z + ", A:" +  sra_angle +"\n");
-                lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
             }
         }
         /// <summary>
@@ -402,7 +402,7 @@ namespace ConsoleApplication4
                         if (Fileflag == 1)
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("First Sample gyro X:" + gyroX + ", gyro Y:" + gyroY + ", gyro Z:" + gyroZ + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
                     }
                     else
@@ -420,7 +420,7 @@ namespace ConsoleApplication4
                                 if (Fileflag == 1)
                                 {
                                     Byte[] buf = System.Text.Encoding.Default.GetBytes("Gyro Non Zero Found: " + gyroDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                                 }
                             }
                         }
@@ -428,7 +428,7 @@ namespace ConsoleApplication4
                         if ((Fileflag == 1) && (verboseOutAllData == 1))
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("Gyro Count: " + gyroDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
 
 
@@ -453,7 +453,7 @@ namespace ConsoleApplication4
                                 Byte[] buf = System.Text.Encoding.Default.GetBytes("Failed Gyro Prev Sample X:" + gyroX + ", Y:" + gyroY + ", Z:" + gyroZ + "\n");
                                 Byte[] buf1 = System.Text.Encoding.Default.GetBytes("            Curr Sample X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
                                 Byte[] buf2 = System.Text.Encoding.Default.GetBytes("            Delta X:" + x4 + " Y:" + x5 + " Z:" + x6 + "\n");
-                                lock (syncLock) { s2.Write(buf, 0, buf.Length); s2.Write(buf1, 0, buf1.Length); s2.Write(buf2, 0, buf2.Length); }
+                                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); dumpFile.Write(buf1, 0, buf1.Length); dumpFile.Write(buf2, 0, buf2.Length); }
                             }
 
                         }
@@ -497,7 +497,7 @@ namespace ConsoleApplication4
                 else
                 {
                     Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.GYRO_IDX : mhSensorConsumerIndex_e.RAW_GYRO_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + gyroData.Reading.AngularVelocityX + ", " + gyroData.Reading.AngularVelocityY + ", " + gyroData.Reading.AngularVelocityZ + "\n");
-                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                 }
             }
 
@@ -531,7 +531,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Sample number: " + alsDataCount + " IlluminanceInLux: " + alsLevel + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                     if (alsPassCount >= 100)
                         alsPass = true;
@@ -574,7 +574,7 @@ namespace ConsoleApplication4
                         if (Fileflag == 1)
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("First Sample mag X:" + magX + ", mag Y:" + magY + ", mag Z:" + magZ + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
                     }
                     else
@@ -592,7 +592,7 @@ namespace ConsoleApplication4
                                 if (Fileflag == 1)
                                 {
                                     Byte[] buf = System.Text.Encoding.Default.GetBytes("Mag Non Zero Found: " + magDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                                 }
                             }
                         }
@@ -600,7 +600,7 @@ namespace ConsoleApplication4
                         if ((Fileflag == 1) && (verboseOutAllData == 1))
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("Mag Count " + magDataCount + " X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
 
                         x4 = Math.Abs(x1 - magX);
@@ -624,7 +624,7 @@ namespace ConsoleApplication4
                                 Byte[] buf = System.Text.Encoding.Default.GetBytes("Failed Mag Prev Sample X:" + magX + ", Y:" + magY + ", Z:" + magZ + "\n");
                                 Byte[] buf1 = System.Text.Encoding.Default.GetBytes("           Curr Sample X:" + x1 + ", Y:" + x2 + ", Z:" + x3 + "\n");
                                 Byte[] buf2 = System.Text.Encoding.Default.GetBytes("           Delta X:" + x4 + " Y:" + x5 + " Z:" + x6 + "\n");
-                                lock (syncLock) { s2.Write(buf, 0, buf.Length); s2.Write(buf1, 0, buf1.Length); s2.Write(buf2, 0, buf2.Length); }
+                                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); dumpFile.Write(buf1, 0, buf1.Length); dumpFile.Write(buf2, 0, buf2.Length); }
                             }
 
                         }
@@ -652,7 +652,7 @@ namespace ConsoleApplication4
                 else
                 {
                     Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.MAG_IDX : mhSensorConsumerIndex_e.RAW_MAG_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + magData.Reading.MagneticFieldX + ", " + magData.Reading.MagneticFieldY + ", " + magData.Reading.MagneticFieldZ + ", " + magData.Reading.DirectionalAccuracy + "\n");
-                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                 }
             }
 
@@ -678,7 +678,7 @@ namespace ConsoleApplication4
             else
             {
                 Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (int)(calibration == 0 ? mhSensorConsumerIndex_e.ROT_VECTOR_IDX : mhSensorConsumerIndex_e.RAW_SRA_IDX) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + _ori.Reading.Quaternion.X + ", " + _ori.Reading.Quaternion.Y + ", " + _ori.Reading.Quaternion.Z + ((calibration == 0) ? ", " + _ori.Reading.Quaternion.W : "") + "\n");
-                lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
             }
 
 
@@ -717,7 +717,7 @@ namespace ConsoleApplication4
                         if (Fileflag == 1)
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("First Sample compass Mag North:" + compassNorth + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
 
                     }
@@ -737,7 +737,7 @@ namespace ConsoleApplication4
                         if ((Fileflag == 1) && (verboseOutAllData == 1))
                         {
                             Byte[] buf = System.Text.Encoding.Default.GetBytes("Compass Count: " + compassDataCount + " compass Mag North:" + data1 + "\n");
-                            lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                            lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                         }
 
                         if (data2 > CompassDeltaRange)
@@ -752,7 +752,7 @@ namespace ConsoleApplication4
                             {
                                 Byte[] buf = System.Text.Encoding.Default.GetBytes("Failed Compass Prev Sample compass Mag North:" + compassNorth + "\n");
                                 Byte[] buf1 = System.Text.Encoding.Default.GetBytes("              Curr Sample compass Mag North:" + data1 + " Delta Angle :" + data2 + "\n");
-                                lock (syncLock) { s2.Write(buf, 0, buf.Length); s2.Write(buf1, 0, buf1.Length); }
+                                lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); dumpFile.Write(buf1, 0, buf1.Length); }
                             }
                         }
                         if (compassPass == false)
@@ -778,7 +778,7 @@ namespace ConsoleApplication4
                 else
                 {
                     Byte[] buf = System.Text.Encoding.Default.GetBytes("." + (204) + " " + (DateTime.Now - starttime).TotalMilliseconds + ", " + compassData.Reading.HeadingTrueNorth + ", " + ", " + compassData.Reading.HeadingAccuracy + "\n");
-                    lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                    lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                 }
             }
         }
@@ -1285,7 +1285,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Second Accel Status : " + ((sraPass == true) ? "Pass" : "Fail") + "\nFail Could be either: SRA not connected or Not Enabled \n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
@@ -1298,7 +1298,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Accel Status : " + ((accelPass == true) ? "Pass" : "Fail") + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
@@ -1311,7 +1311,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Gyro Status  : " + ((gyroPass == true) ? "Pass" : "Fail") + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
@@ -1326,7 +1326,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Mag Status   : " + ((magPass == true) ? "Pass" : "Fail") + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
@@ -1339,7 +1339,7 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("ALS Status   : " + ((alsPass == true) ? "Pass" : "Fail") + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
@@ -1358,12 +1358,12 @@ namespace ConsoleApplication4
                     if (Fileflag == 1)
                     {
                         Byte[] buf = System.Text.Encoding.Default.GetBytes("Compass Status : " + ((compassPass == true) ? "Pass" : "Fail") + "\n");
-                        lock (syncLock) { s2.Write(buf, 0, buf.Length); }
+                        lock (syncLock) { dumpFile.Write(buf, 0, buf.Length); }
                     }
                 }
             }
             if (Fileflag == 1)
-                s2.Close();
+                dumpFile.Close();
             Console.WriteLine("End Time  : " + (DateTime.Now));
             Console.WriteLine("Test Complete  Total Time : " + (DateTime.Now - starttime).TotalMilliseconds + "\n");
 
