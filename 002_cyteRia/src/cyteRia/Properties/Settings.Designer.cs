@@ -1,4 +1,4 @@
-namespace cyteria.Properties {
+namespace cyteRia.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
