@@ -142,8 +142,6 @@ namespace cyteRia
         {
             for (int i = 500; i > 0; i--)
             {
-                double curaccels = (double)(i);
-
                 await Task.Delay(20);
             }
         }
